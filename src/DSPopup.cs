@@ -222,5 +222,6 @@ public class DSPopup : MonoBehaviour
     
     public static void CreateSystem(string title, string message, bool important=false)
     {
+        Create(title, message, important);
     }
 }

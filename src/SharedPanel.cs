@@ -256,6 +256,7 @@ public class SharedPanel : MonoBehaviour
 
         if (lastValue <= 0)
             yield break;
+        yield return null;
         StartCoroutine(nameof(checkSpeedUpTimer));
     }
 }

@@ -217,8 +217,9 @@ namespace AlvoRo
 		/// Replaces any existing perk lines with two new ones, numbered 1 and 2, that slide up 140
 		/// units into place with a stagger.
 		/// </summary>
-		void addPerkLines()
+		public void addPerkLines()
 		{
+			PreHeat();
 			if (perkLines != null)
 			{
 				foreach (var item in perkLines)

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace AlvoRo
+{
+    public class DnasBar : MonoBehaviour
+    {
+        public RectTransform getIconRect()
+        {
+            return SharedPanel.Instance.GetIconOf(transform);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace AlvoRo
+{
+    public class FxRoomLight : MonoBehaviour
+    {
+        public Image roomLight;
+    }
+}
