@@ -145,7 +145,12 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            T c = (T)Activator.CreateInstance(typeof(T), true);
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             Host.Sync(this);
             return c;
