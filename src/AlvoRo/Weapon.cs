@@ -18,6 +18,5 @@ namespace AlvoRo
         /// Rounds in a full clip.
         /// </summary>
         public int AmmoCapacity;
-        public int Level;
     }
 }

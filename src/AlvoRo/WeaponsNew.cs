@@ -38,8 +38,7 @@ namespace AlvoRo
                 Type = type,
                 AmmoType = weapon.AmmoType,
                 EndlessAmmo = weapon.EndlessAmmo,
-                AmmoCapacity = weapon.EndlessAmmo ? 0 : weapon.AmmoCapacity + (level - 1) * 5,
-                Level = level
+                AmmoCapacity = weapon.EndlessAmmo ? 0 : weapon.AmmoCapacity + (level - 1) * 5
             };
         }
     }

@@ -99,33 +99,14 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing animates: Play records the state asked for.</summary>
     public sealed class Animator : Behaviour
     {
-        string state;
+        internal string state;
 
         public void Play(string stateName)
         {
             state = stateName;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo(state);
-        }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        readonly string state;
-
-        internal AnimatorStateInfo(string state)
-        {
-            this.state = state;
-        }
-
-        public bool IsName(string name)
-        {
-            return state == name;
         }
     }
 
@@ -149,11 +130,6 @@ namespace UnityEngine
             return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            values[key] = value;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
@@ -162,11 +138,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             values[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
         }
 
         public static void Save()

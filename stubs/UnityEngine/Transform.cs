@@ -43,7 +43,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentT; }
-            set { SetParent(value); }
         }
 
         public Transform root
@@ -107,11 +106,6 @@ namespace UnityEngine
                 return;
             parentT.children.Remove(this);
             parentT.children.Insert(index, this);
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentT == null ? 0 : parentT.children.IndexOf(this);
         }
 
         static Vector3 Divide(Vector3 a, Vector3 b)
