@@ -195,9 +195,7 @@ public static class Program
     static void DragGoldboxJob()
     {
         Scene scene = Build();
-        DragGoldbox prefab = Make<DragGoldbox>("Goldbox");
-        ((RectTransform)prefab.transform).sizeDelta = new Vector2(40, 40);
-        DragGoldbox box = scene.Add(prefab);
+        DragGoldbox box = scene.Add(DragGoldboxPrefab());
         box.IsEnabled = true;
         box.OnDrag += (position, delta) => Say("drag at " + (Vector2)position + " by " + (Vector2)delta);
         box.OnDragEnded += () => Say("drag ended");
@@ -235,9 +233,7 @@ public static class Program
     static void IngameMercIconJob()
     {
         Scene scene = Build();
-        IngameMercIcon prefab = Make<IngameMercIcon>("IngameMercIcon");
-        IngameMercIconSprites(prefab);
-        IngameMercIcon icon = scene.Add(prefab);
+        IngameMercIcon icon = scene.Add(IngameMercIconPrefab());
         Image portrait = Get<Image>(icon, "mercIcon");
         GameObject armour = Get<Image>(icon, "exoskeletonIcon").gameObject;
         icon.Init("unit_trooper2", true);
@@ -514,9 +510,7 @@ public static class Program
 
     static void RaidStatPanelJob()
     {
-        RaidStatPanel prefab = Make<RaidStatPanel>("RaidStatPanel");
-        Get<Image>(prefab, "filledBar").rectTransform.sizeDelta = new Vector2(100, 10);
-        RaidStatPanel bar = Build().Add(prefab);
+        RaidStatPanel bar = Build().Add(RaidStatPanelPrefab());
         Image fill = Get<Image>(bar, "filledBar");
         bar.InitBar(3, 4);
         Say("3 of 4: \"" + Get<Text>(bar, "barValue").text + "\", fill " + fill.fillAmount);

@@ -217,7 +217,14 @@ public class Scene
         return room;
     }
 
-    public static void IngameMercIconSprites(IngameMercIcon icon)
+    public static IngameMercIcon IngameMercIconPrefab()
+    {
+        IngameMercIcon icon = Make<IngameMercIcon>("IngameMercIcon");
+        IngameMercIconSprites(icon);
+        return icon;
+    }
+
+    static void IngameMercIconSprites(IngameMercIcon icon)
     {
         Sprites(icon, "mercSpHolder", UnitNames(false));
         Sprites(icon, "corpseSpriteHolder", new[] { "corpse_trooper", "corpse_sniper" });
@@ -262,6 +269,20 @@ public class Scene
         MercIcon icon = Make<MercIcon>("MercIcon");
         Sprites(icon, "unitSpriteHolder", UnitNames(true));
         return icon;
+    }
+
+    public static DragGoldbox DragGoldboxPrefab()
+    {
+        DragGoldbox box = Make<DragGoldbox>("Goldbox");
+        ((RectTransform)box.transform).sizeDelta = new Vector2(40, 40);
+        return box;
+    }
+
+    public static RaidStatPanel RaidStatPanelPrefab()
+    {
+        RaidStatPanel panel = Make<RaidStatPanel>("RaidStatPanel");
+        Get<Image>(panel, "filledBar").rectTransform.sizeDelta = new Vector2(100, 10);
+        return panel;
     }
 
     public static PerkIcon PerkIconPrefab()

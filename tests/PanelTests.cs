@@ -185,9 +185,7 @@ public class PanelTests
     [Fact]
     public void RaidStatPanel_FillsFromCountsAnimatesFromTo_AndHoldsTheExtraBarToWhatIsLeft()
     {
-        RaidStatPanel prefab = Make<RaidStatPanel>("Bar");
-        Get<Image>(prefab, "filledBar").rectTransform.sizeDelta = new Vector2(100, 10);
-        RaidStatPanel bar = Build().Add(prefab);
+        RaidStatPanel bar = Build().Add(RaidStatPanelPrefab());
         Image fill = Get<Image>(bar, "filledBar");
         bar.InitBar(3, 4);
         Assert.Equal(("3/4", 0.75f), (Get<Text>(bar, "barValue").text, fill.fillAmount));
@@ -231,9 +229,7 @@ public class PanelTests
     [Fact]
     public void DragGoldbox_ReportsDragsThatStartInside_AndEndsOnlyOnRelease()
     {
-        DragGoldbox prefab = Make<DragGoldbox>("Goldbox");
-        ((RectTransform)prefab.transform).sizeDelta = new Vector2(40, 40);
-        DragGoldbox box = Build().Add(prefab);
+        DragGoldbox box = Build().Add(DragGoldboxPrefab());
         box.IsEnabled = true;
         var deltas = new List<Vector2>();
         int ended = 0;

@@ -148,9 +148,7 @@ public class RaidTests
     [Fact]
     public void IngameMercIcon_ShowsArmourAndCorpse_OpensOneCardOnATap_AndTheBackKeyClosesIt()
     {
-        IngameMercIcon prefab = Make<IngameMercIcon>("IngameMercIcon");
-        IngameMercIconSprites(prefab);
-        IngameMercIcon icon = scene.Add(prefab);
+        IngameMercIcon icon = scene.Add(IngameMercIconPrefab());
         Image portrait = Get<Image>(icon, "mercIcon");
         icon.Init("unit_sniper3", true);
         Assert.Equal(("unit_sniper3", 4.5f, true), (portrait.sprite.name, portrait.transform.localPosition.y, Get<Image>(icon, "exoskeletonIcon").gameObject.activeSelf));
