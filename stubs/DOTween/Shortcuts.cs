@@ -23,6 +23,11 @@ namespace DG.Tweening
             return snapping ? MathF.Round(value) : value;
         }
 
+        static Vector3 Snap(Vector3 v, bool snapping)
+        {
+            return new Vector3(Snap(v.x, snapping), Snap(v.y, snapping), Snap(v.z, snapping));
+        }
+
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration)
         {
             Vector3 from = default(Vector3);
@@ -49,7 +54,7 @@ namespace DG.Tweening
             return new Tweener(t, duration, () => from = t.localPosition, p =>
             {
                 Vector3 v = Lerp(from, endValue, p);
-                t.localPosition = new Vector3(Snap(v.x, snapping), Snap(v.y, snapping), Snap(v.z, snapping));
+                t.localPosition = Snap(v, snapping);
             });
         }
 
@@ -87,7 +92,7 @@ namespace DG.Tweening
                 if (p >= 1)
                     hop = 0;
                 Vector3 v = Lerp(from, endValue, p) + Vector3.up * (jumpPower * 4 * hop * (1 - hop));
-                t.localPosition = new Vector3(Snap(v.x, snapping), Snap(v.y, snapping), Snap(v.z, snapping));
+                t.localPosition = Snap(v, snapping);
             }).SetEase(Ease.Linear);
         }
 
@@ -111,7 +116,7 @@ namespace DG.Tweening
                 float step = p * vibrato;
                 int i = Math.Min((int)step, vibrato - 1);
                 Vector3 v = from + Lerp(offsets[i], offsets[i + 1], step - i);
-                t.localPosition = new Vector3(Snap(v.x, snapping), Snap(v.y, snapping), Snap(v.z, snapping));
+                t.localPosition = Snap(v, snapping);
             }).SetEase(Ease.Linear);
         }
 
