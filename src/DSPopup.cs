@@ -167,6 +167,8 @@ public class DSPopup : MonoBehaviour
 
     public void Close()
     {
+        // A closing popup takes no more back presses.
+        AndroidInputManager.removeEvent(back);
         // block buttons
         yesButton.GetComponent<Button>().interactable = noButton.GetComponent<Button>().interactable = false;
         // change scale (not focused)

@@ -48,8 +48,7 @@ public class SharedPanel : MonoBehaviour
         arsenalButtonGroup.alpha = 0;
         defaultDnaBarPosition = GetDnaBar().GetComponent<RectTransform>().anchoredPosition;
 
-        // Fades the button out with animation and leaves it interactable for when it is next
-        // shown.
+        // Fades the button out with animation; it takes no input until it is next shown.
         setVisibleForArsenalButton(false, true, 0, .05f, true);
     }
 
@@ -107,9 +106,9 @@ public class SharedPanel : MonoBehaviour
     {
         float toValue = value ? 1f : 0f;
 
-        // Unlike the money bars, a hide is skipped once alpha is zero and interactable equals the
-        // flag; alpha never changes that state, so a hidden button is not re-hidden.
-        if (toValue == arsenalButtonGroup.alpha && arsenalButtonGroup.interactable == interactableAfterShow)
+        // Skipped only when alpha and input already are what the call ends with: input after a
+        // show, none after a hide.
+        if (toValue == arsenalButtonGroup.alpha && arsenalButtonGroup.interactable == (value && interactableAfterShow))
             return;
 
         DOTween.Kill(arsenalButtonGroup);

@@ -116,16 +116,19 @@ public class PanelTests
         SharedPanel panel = Build().SharedPanel;
         CanvasGroup bars = panel.GetMoneyBars().GetComponent<CanvasGroup>();
         CanvasGroup arsenal = panel.GetArsenalButton().GetComponent<CanvasGroup>();
-        // Start's hide found the button at alpha 0 and interactable: skipped, so it was not deactivated.
-        Assert.True(arsenal.gameObject.activeSelf);
+        // Start's hide runs although alpha is already 0: the invisible button takes no tap.
+        Host.Run(0.1f);
+        Assert.False(Host.Click(panel.GetArsenalButton().gameObject));
+        Assert.False(arsenal.interactable);
         panel.setVisibleForMoneyBars(true, false);
         Host.Run(0.5f);
         Assert.False(bars.interactable);
         panel.setVisibleForMoneyBars(true, false, 0, true);
         Host.Run(0.5f);
         Assert.True(bars.interactable);
-        // A hide that finds the button hidden but not interactable still runs and restores it on completion.
-        arsenal.interactable = false;
+        // A hide that finds the button hidden but interactable still runs.
+        arsenal.gameObject.SetActive(true);
+        arsenal.interactable = true;
         panel.setVisibleForArsenalButton(false, false, 0, .05f, true);
         Host.Run(0.1f);
         Assert.False(arsenal.gameObject.activeSelf);
@@ -240,6 +243,7 @@ public class PanelTests
         Assert.Equal(1, ended);
         Drag(new Vector2(100, 100), new Vector2(10, 0), new Vector2(12, 0));
         Assert.Equal(2, deltas.Count);
+        Assert.False(box.IsSwiping);
 
         Host.MouseDown(new Vector2(0, 0));
         Host.Run(0.1f);

@@ -88,6 +88,10 @@ public class RaidTests
         Host.Step();
         Assert.True(rooms[0].contentIcon == null && rooms[0].labelsParent == null);
         Assert.Equal("emptyIcon", rooms[0].icon.name);
+        Host.Click(rooms[0].icon.gameObject);
+        Host.Run(0.3f);
+        Host.Click(rooms[0].icon.gameObject);
+        Assert.Equal(new[] { 0, 0, 0 }, pressed);
     }
 
     [Fact]

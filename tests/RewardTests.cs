@@ -41,6 +41,7 @@ public class RewardTests
         var gained = new List<Quest>();
         panel.OnRewardGained += gained.Add;
         Host.Click(Get<Button>(panel, "button").gameObject);
+        Host.Click(Get<Button>(panel, "button").gameObject);
         Assert.Equal(1, Flying());
         Assert.Empty(gained);
         Host.Run(0.5f);

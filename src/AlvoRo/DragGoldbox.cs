@@ -58,6 +58,7 @@ namespace AlvoRo
                             yield return null;
                         }
 
+                        IsSwiping = false;
                         continue;
                     }
 

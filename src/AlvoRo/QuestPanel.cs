@@ -191,6 +191,8 @@ namespace AlvoRo
 
         private void OnButtonClicked()
         {
+            // One collect per quest: the next Init turns the button back on for a new completed quest.
+            button.enabled = false;
             StartCoroutine(ProcessAnimateNewQuest());
         }
 

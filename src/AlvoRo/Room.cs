@@ -260,8 +260,18 @@ namespace AlvoRo
 
         public void PressFeedback()
         {
-            contentIcon.rectTransform
-                .DOPunchScale(Vector3.one * 0.1f, 0.25f, 1, 1f);
+            // An empty room has no content icon left to punch.
+            if (contentIcon != null)
+            {
+                contentIcon.rectTransform
+                    .DOPunchScale(Vector3.one * 0.1f, 0.25f, 1, 1f);
+            }
+
+            // Junctions and empty rooms lost their flash image after the first flash.
+            if (blick == null)
+            {
+                return;
+            }
 
             // A new press kills the previous flash, so rapid taps restart it from full brightness.
             if (blickTweener != null)

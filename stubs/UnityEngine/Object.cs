@@ -16,6 +16,13 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
+        /// <summary>Like Unity, what reaches into the engine for a destroyed object throws.</summary>
+        internal void ThrowIfDestroyed()
+        {
+            if (destroyed)
+                throw new MissingReferenceException("The object of type " + GetType().Name + " has been destroyed but you are still trying to access it.");
+        }
+
         static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.destroyed;
@@ -165,6 +172,13 @@ namespace UnityEngine
         }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
+        }
+    }
+
     public class Component : Object
     {
         internal GameObject go;
@@ -176,7 +190,11 @@ namespace UnityEngine
 
         public Transform transform
         {
-            get { return go.transform; }
+            get
+            {
+                ThrowIfDestroyed();
+                return go.transform;
+            }
         }
 
         public override string name

@@ -15,7 +15,11 @@ namespace UnityEngine.UI
         public Color color
         {
             get { return m_Color; }
-            set { m_Color = value; }
+            set
+            {
+                ThrowIfDestroyed();
+                m_Color = value;
+            }
         }
 
         public bool raycastTarget
