@@ -18,7 +18,7 @@ namespace AlvoRo
 
         public bool IsSwiping { get; set; }
 
-        private const float distanceToRecoginzeFlick = 5f;
+        private const float distanceToRecognizeFlick = 5f;
 
         private Camera mainCamera;
         private RectTransform rectTransform;

@@ -295,7 +295,7 @@ namespace AlvoRo
             switch (type)
             {
                 case Content.CnType.Start:
-                    CentrateScrollOnRoom(room.icon.transform);
+                    CenterScrollOnRoom(room.icon.transform);
                     room.InitStartRoom();
                     break;
                 case Content.CnType.Box:
@@ -383,7 +383,7 @@ namespace AlvoRo
         /// This relies on the offset set in OnAllMapObjectsCreated, so it assumes the Start content
         /// is added after all map objects exist.
         /// </summary>
-        private void CentrateScrollOnRoom(Transform room)
+        private void CenterScrollOnRoom(Transform room)
         {
             // Abs takes the offset's magnitude, which is the margin minus the corner coordinate.
             // The room's local position is subtracted from it to bring the room toward the origin.

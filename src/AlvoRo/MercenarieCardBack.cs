@@ -38,7 +38,7 @@ namespace AlvoRo
 
 		public Action<Mercenarie> upgraded;
 		Mercenarie currentMercenarie;
-		Mercenarie nextLevelMersenarie;
+		Mercenarie nextLevelMercenarie;
 
 		public int index;
 		RectTransform rectT;
@@ -149,28 +149,28 @@ namespace AlvoRo
 
 			lines[5].setCurrent = value+"<size=5>"+ LocalizationManager.Instance.Get("ui.card.minute") + "</size>";
 
-			bool shouldUpgarde = false;
+			bool shouldUpgrade = false;
 
-			nextLevelMersenarie = null;
+			nextLevelMercenarie = null;
 
 			// The next rank is previewed only below the level cap once enough experience exists;
 			// otherwise the next column is cleared and the button is disabled.
 			if (currentMercenarie.Level < Mercenarie.MaxLevel && currentMercenarie.ExpCurrent >= currentMercenarie.ExpToUpgrade)
 			{
-				shouldUpgarde = true;
+				shouldUpgrade = true;
 				
-				nextLevelMersenarie = Mercenaries.Instance.GetMercenarieByTypeAndLevel(
+				nextLevelMercenarie = Mercenaries.Instance.GetMercenarieByTypeAndLevel(
 					currentMercenarie.Type, currentMercenarie.Level + 1);
 
 				lines[0].setNext = LocalizationManager.Instance.Get("ui.card.nextrank");
-				lines[1].setNext = nextLevelMersenarie.Health.ToString();
-				lines[2].setNext = nextLevelMersenarie.BonusDamage.ToString();
-				lines[3].setNext = nextLevelMersenarie.AxeDamage.ToString();
-				lines[4].setNext = nextLevelMersenarie.SkillCooldown.ToString();
-				var nextValue = nextLevelMersenarie.RespawnTime / 60;
+				lines[1].setNext = nextLevelMercenarie.Health.ToString();
+				lines[2].setNext = nextLevelMercenarie.BonusDamage.ToString();
+				lines[3].setNext = nextLevelMercenarie.AxeDamage.ToString();
+				lines[4].setNext = nextLevelMercenarie.SkillCooldown.ToString();
+				var nextValue = nextLevelMercenarie.RespawnTime / 60;
 				lines[5].setNext = nextValue + "<size=5>" + LocalizationManager.Instance.Get("ui.card.minute") + "</size>";
 
-				nextRankImage.sprite = ranksHolder.GetSprite("ch_" + nextLevelMersenarie.Level);
+				nextRankImage.sprite = ranksHolder.GetSprite("ch_" + nextLevelMercenarie.Level);
 			}
 			else
 			{
@@ -180,17 +180,17 @@ namespace AlvoRo
 				}
 			}
 
-			nextRankImage.gameObject.SetActive(shouldUpgarde);
+			nextRankImage.gameObject.SetActive(shouldUpgrade);
 			// Without a next column the holder moves 10 units right and decor1 snaps to x = 0 to
 			// recentre the layout.
-			holder.anchoredPosition = Vector2.zero + Vector2.right * 10 * (shouldUpgarde ? 0 : 1);
-			decor2.gameObject.SetActive(shouldUpgarde);
-			decor1.anchoredPosition = new Vector2(decor1.anchoredPosition.x * (shouldUpgarde ? 1 : 0),
+			holder.anchoredPosition = Vector2.zero + Vector2.right * 10 * (shouldUpgrade ? 0 : 1);
+			decor2.gameObject.SetActive(shouldUpgrade);
+			decor1.anchoredPosition = new Vector2(decor1.anchoredPosition.x * (shouldUpgrade ? 1 : 0),
 				decor1.anchoredPosition.y);
-			if (!shouldUpgarde)
+			if (!shouldUpgrade)
 				lines[5].extendCurrent();
-			button.setSprite(spriteHolder.GetSprite(shouldUpgarde ? "upgrade_button" : "inactive_button"));
-			button.GetComponent<Button>().interactable = shouldUpgarde;
+			button.setSprite(spriteHolder.GetSprite(shouldUpgrade ? "upgrade_button" : "inactive_button"));
+			button.GetComponent<Button>().interactable = shouldUpgrade;
 		}
 
 
@@ -234,19 +234,19 @@ namespace AlvoRo
 
 			for (int i = 1; i <= 2; i++)
 			{
-				GameObject oo = GameObject.Instantiate(prefab) as GameObject;
-				oo.transform.SetParent(transform);
-				var scr = oo.GetComponent<PerkLine>();
-				perkLines.Add(scr);
-				var rt = oo.GetComponent<RectTransform>();
+				GameObject perkLineObject = GameObject.Instantiate(prefab) as GameObject;
+				perkLineObject.transform.SetParent(transform);
+				var perkLine = perkLineObject.GetComponent<PerkLine>();
+				perkLines.Add(perkLine);
+				var rt = perkLineObject.GetComponent<RectTransform>();
 				rt.localScale = Vector3.one;
 				// For i = 1 the rest position is y = -85 and the start is -225; for i = 2 they are
 				// -115 and -255.
 				var anchor = Vector2.down * (55 + i * 30);
 				rt.anchoredPosition = anchor + Vector2.down * 140;
 				rt.DOLocalMove(anchor, .25f).SetDelay(i * .1f).SetTarget(gameObject);
-				scr.setSpriteName("perk_"+currentMercenarie.Type.ToString().ToLower()+i);
-				scr.setDesc(LocalizationManager.Instance.Get("perk."+currentMercenarie.Type.ToString().ToLower()+i+".desc"));
+				perkLine.setSpriteName("perk_"+currentMercenarie.Type.ToString().ToLower()+i);
+				perkLine.setDesc(LocalizationManager.Instance.Get("perk."+currentMercenarie.Type.ToString().ToLower()+i+".desc"));
 			}
 
 			coverT.DOAnchorPosY(20f, ArsenalCard.rotationTime, true).SetTarget(gameObject);
@@ -293,7 +293,7 @@ namespace AlvoRo
 
 					// Init runs one tenth of a second later, after the code below has read the old
 					// level's values from currentMercenarie.
-					DOVirtual.DelayedCall(.1f, () => { Init(nextLevelMersenarie); }).SetTarget(gameObject);
+					DOVirtual.DelayedCall(.1f, () => { Init(nextLevelMercenarie); }).SetTarget(gameObject);
 
 					// A dead mercenary's death time moves back by the drop in respawn time, so the
 					// faster respawn counts at once. For example 300 s down to 240 s moves it back
@@ -302,7 +302,7 @@ namespace AlvoRo
 					{
 						var ld = Timers.Instance.lastDeathTime(currentMercenarie.Type).Value;
 						var ts = new TimeSpan(
-							0, 0, currentMercenarie.RespawnTime - nextLevelMersenarie.RespawnTime);
+							0, 0, currentMercenarie.RespawnTime - nextLevelMercenarie.RespawnTime);
 						ld = Timers.DateWithTimeSpan(ld, ts);
 						Timers.Instance.setLastDeathTime(currentMercenarie.Type, ld);
 					}
@@ -313,13 +313,13 @@ namespace AlvoRo
 					
 					Quests.Instance.RegisterEvent(Quest.QtType.UpgradeMercenarie, 1);
 					AchievManager.Instance.RegisterMercUpgrade();
-					Mercenaries.Instance.SetLevelForMercType(nextLevelMersenarie.Type, nextLevelMersenarie.Level);
+					Mercenaries.Instance.SetLevelForMercType(nextLevelMercenarie.Type, nextLevelMercenarie.Level);
 
 					Mercenaries.Instance.SetExpCurrentForMercType(currentMercenarie.Type,
 						currentMercenarie.ExpCurrent - currentMercenarie.ExpToUpgrade);
 					// The leftover experience carries over to the next level, for example 120 -
 					// 100 gives 20.
-					nextLevelMersenarie.ExpCurrent = currentMercenarie.ExpCurrent - currentMercenarie.ExpToUpgrade;
+					nextLevelMercenarie.ExpCurrent = currentMercenarie.ExpCurrent - currentMercenarie.ExpToUpgrade;
 					Mercenaries.Instance.Save();
 
 					Credits.Instance.SpendCredits(currentMercenarie.UpgradeCost, "UpgradeMercenarie", false);
@@ -328,14 +328,14 @@ namespace AlvoRo
 					{
 						{"mercenarie_type", currentMercenarie.Type}, {
 							"mercenarie_level",
-							nextLevelMersenarie.Level
+							nextLevelMercenarie.Level
 						},
 						{ "level", PlayerProgressManager.Instance.CurrentRaidId}
 					});
 
 					SoundManager.Instance.Upgrade();
 					if (upgraded != null)
-						upgraded(nextLevelMersenarie);
+						upgraded(nextLevelMercenarie);
 					CloudSaver.Instance.Save();
 				}
 				else

@@ -38,20 +38,20 @@ namespace AlvoRo
         /// Inits concrete perk icon
         /// </summary>
         /// <param name="perkType">what type of perk is it</param>
-        /// <param name="mercType">that merc</param>
-        public void Init(Perks.PerkType perkType, Mercenarie mercType)
+        /// <param name="mercenarie">that merc</param>
+        public void Init(Perks.PerkType perkType, Mercenarie mercenarie)
         {
             perk = perkType;
-            merc = mercType;
+            merc = mercenarie;
 
             if (perk == Perks.PerkType.WeaponBonus)
             {
-                icon.sprite = spHolder.GetSprite("perk_" + mercType.Type.ToString().ToLower() + "1");
+                icon.sprite = spHolder.GetSprite("perk_" + mercenarie.Type.ToString().ToLower() + "1");
             }
 
             if (perk == Perks.PerkType.SkillCooldown)
             {
-                icon.sprite = spHolder.GetSprite("perk_" + mercType.Type.ToString().ToLower() + "2");
+                icon.sprite = spHolder.GetSprite("perk_" + mercenarie.Type.ToString().ToLower() + "2");
             }
 
             Refresh();
