@@ -12,9 +12,9 @@ namespace AlvoRo
     /// </summary>
     public class IngameMercIcon : MonoBehaviour, IPointerDownHandler, IPointerClickHandler, IPointerUpHandler
     {
-        [SerializeField] private UnityEngine.UI.Image mercIcon;
+        [SerializeField] private Image mercIcon;
 
-        [SerializeField] private UnityEngine.UI.Image exoskeletonIcon;
+        [SerializeField] private Image exoskeletonIcon;
 
         [SerializeField] private SpriteHolder mercSpHolder;
 

@@ -142,7 +142,7 @@ namespace AlvoRo
 
             // The full bar is 46 units wide. For example, health 30 of 60 gives 23. A maxHealth of
             // zero gives an infinite or NaN width.
-            heroHealthBar.rectTransform.sizeDelta = new Vector2(46f * ((float)currentHealth / (float)maxHealth),
+            heroHealthBar.rectTransform.sizeDelta = new Vector2(46f * ((float)currentHealth / maxHealth),
                 heroHealthBar.rectTransform.sizeDelta.y);
         }
 
@@ -150,7 +150,7 @@ namespace AlvoRo
         {
             // Poison uses the same 46-unit scale measured against max health, so poison and health
             // bars are comparable.
-            heroPoisonBar.rectTransform.sizeDelta = new Vector2(46f * ((float) poisonLevel / (float) maxHealth),
+            heroPoisonBar.rectTransform.sizeDelta = new Vector2(46f * ((float) poisonLevel / maxHealth),
                 heroPoisonBar.rectTransform.sizeDelta.y);
         }
 
@@ -198,9 +198,8 @@ namespace AlvoRo
 			// untouchable. The later info update is skipped.
 			if (raidData.CurrentMapEvent == MapEvent.SuperArmor)
 			{
-				Weapon totalBetter = WeaponsNew.Instance.Get(Weapon.WpType.CyborgChaingun);
-				w = totalBetter;
-				ArsenalButton.Instance.Init(totalBetter, raidData.CurrentMerc, menuManager, false);
+				w = WeaponsNew.Instance.Get(Weapon.WpType.CyborgChaingun);
+				ArsenalButton.Instance.Init(w, raidData.CurrentMerc, menuManager, false);
 				ArsenalButton.Instance.touchable = false;
 				yield break;
 			}

@@ -58,7 +58,7 @@ namespace AlvoRo
 
 		void animate(bool toAppear, float delay = 0)
 		{
-			DOTween.Kill(base.gameObject);
+			DOTween.Kill(gameObject);
 			if (coverRect == null)
 				coverRect = cover.GetComponent<RectTransform>();
 			// Adding -a to alpha sets it to zero before a fade in; adding 1 pushes it to at least
@@ -70,9 +70,9 @@ namespace AlvoRo
 				// turning over.
 				coverRect.localScale = new Vector3(0, ArsenalCard.extendedSize, 1);
 			}
-			bg.DOFade(toAppear ? 1 : 0, ArsenalCard.rotationTime).SetDelay(delay).SetTarget(base.gameObject);
-			coverRect.DOScaleX(toAppear ? ArsenalCard.extendedSize : 0, ArsenalCard.rotationTime).SetDelay(delay).SetTarget(base.gameObject);
-			coverRect.DOScaleY(toAppear ? ArsenalCard.extendedSize : 1, ArsenalCard.rotationTime).SetDelay(delay).SetTarget(base.gameObject);
+			bg.DOFade(toAppear ? 1 : 0, ArsenalCard.rotationTime).SetDelay(delay).SetTarget(gameObject);
+			coverRect.DOScaleX(toAppear ? ArsenalCard.extendedSize : 0, ArsenalCard.rotationTime).SetDelay(delay).SetTarget(gameObject);
+			coverRect.DOScaleY(toAppear ? ArsenalCard.extendedSize : 1, ArsenalCard.rotationTime).SetDelay(delay).SetTarget(gameObject);
 			if (!toAppear)
 			{
 				if (perkLines != null)
@@ -366,7 +366,7 @@ namespace AlvoRo
 				clickAction();
 			// Kills running tweens, including the delayed Init and perk calls, before the closing
 			// animation starts.
-			DOTween.Kill(base.gameObject);
+			DOTween.Kill(gameObject);
 			AndroidInputManager.removeEvent(close);
 			animate(false);
 			// The object is destroyed only after the closing flip has had time to finish.
@@ -377,7 +377,7 @@ namespace AlvoRo
 
 		void OnDestroy()
 		{
-			DOTween.Kill(base.gameObject);
+			DOTween.Kill(gameObject);
 		}
 	}
 }

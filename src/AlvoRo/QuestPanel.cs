@@ -78,7 +78,7 @@ namespace AlvoRo
             progressText.text = quest.CurrentProgress + "/" + quest.MaxProgress;
 
             progressFilled.fillAmount = 0f;
-            var targetFill = (float)quest.CurrentProgress / (float)quest.MaxProgress;
+            var targetFill = (float)quest.CurrentProgress / quest.MaxProgress;
             // Fill starts at 0 and ends at targetFill one second later: a quest at 3/4 waits
             // 0.25s, then tweens for 0.75s, so every card finishes filling together. Tweens are
             // tied to the GameObject so OnDestroy can kill them.

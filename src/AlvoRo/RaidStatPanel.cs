@@ -75,7 +75,7 @@ namespace AlvoRo {
                 if (cur == max) {
                     filledBar.fillAmount = 1.0f;
                 } else {
-                    filledBar.fillAmount = (float)cur / (float)max;
+                    filledBar.fillAmount = (float)cur / max;
                 }
             }
            

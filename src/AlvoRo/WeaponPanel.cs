@@ -16,7 +16,7 @@ namespace AlvoRo
     public class WeaponPanel : MonoBehaviour
     {
         /// <summary>
-        /// Unused by the shown code.
+        /// Not used.
         /// </summary>
         private const float DistanceBetweenElements = 18;
 
@@ -56,8 +56,7 @@ namespace AlvoRo
             // ammo-spend handler is attached, so ammo UI updates only on weapon change.
             if (raidData.CurrentMapEvent == MapEvent.SuperArmor)
             {
-                Weapon card = WeaponsNew.Instance.getWeaponCheckingLevel(Weapon.WpType.CyborgChaingun);
-                elements.Add(card);
+                elements.Add(WeaponsNew.Instance.getWeaponCheckingLevel(Weapon.WpType.CyborgChaingun));
                 elements.Add(axe);
             }
             else
